@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using PelvoVio;
 using PelvoVio.Droid.WebReference;
-using PelvoVio.Resx;
 using PelvoVio.Models;
 using Xamarin.Forms;
 

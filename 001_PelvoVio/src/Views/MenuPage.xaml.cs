@@ -1,6 +1,5 @@
 using System;
 using PelvoVio.Models;
-using PelvoVio.Repository;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Collections.ObjectModel;

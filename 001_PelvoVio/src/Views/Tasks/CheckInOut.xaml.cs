@@ -14,6 +14,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
+using PelvoVio.Models;
 
 namespace PelvoVio.Views.Tasks
 {

@@ -1,0 +1,7 @@
+namespace PelvoVio.Data
+{
+    public interface IAppVersionProvider
+    {
+        string AppVersion { get; }
+    }
+}

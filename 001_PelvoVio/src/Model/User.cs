@@ -1,0 +1,14 @@
+using System;
+
+namespace PelvoVio.Model
+{
+    public class User
+    {
+        public string FullName { get; set; }
+        public DateTime LoginDateTime { get; set; }
+        public string Username { get; set; }
+        public string Password { get; set; }
+        public string UserUID { get; set; }
+        public string UserGroupUID { get; set; }
+    }
+}
