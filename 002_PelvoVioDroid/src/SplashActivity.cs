@@ -5,7 +5,6 @@ using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Util;
 using Android.Widget;
-using Android.Views.Animations;
 using AndroidX.AppCompat.App;
 using Android.Animation;
 
