@@ -230,7 +230,7 @@ namespace PelvoVio
             }
         }
 
-        bool showpass;
+        bool showpass = true;
 
         void ShowButtonOnClicked(object sender, EventArgs e)
         {

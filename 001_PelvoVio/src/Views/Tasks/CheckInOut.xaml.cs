@@ -568,7 +568,7 @@ namespace PelvoVio.Views.Tasks
         /// </summary>
         private string UploadImage(TaskImage taskImg)
         {
-            var _url = "https://uploads.example/WebServices/UploadImgHandler";
+            var _url = Environment.GetEnvironmentVariable("PELVOVIO_UPLOAD_URL") ?? "https://uploads.example/WebServices/UploadImgHandler";
             var formData = new MultipartFormDataContent();
             
             // The form field name and file name are passed already wrapped in double quotes.
