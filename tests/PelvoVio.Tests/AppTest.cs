@@ -46,6 +46,7 @@ namespace PelvoVio.Tests
             Data = server.Services.GetRequiredService<HrmsData>();
             Service = new Hrms(Data);
             Phone.Screen = TextWriter.Synchronized(screen);
+            App.currUser = new Model.User();
         }
 
         /// <summary>Starts MainActivity as the splash does, or the splash itself.</summary>
@@ -75,6 +76,16 @@ namespace PelvoVio.Tests
                 Thread.Sleep(50);
             }
             throw new Xunit.Sdk.XunitException($"Not on screen: {text}\n--- screen since last wait ---\n{screen.ToString().Substring(mark)}");
+        }
+
+        protected static void Eventually(Func<bool> condition, int seconds = 15)
+        {
+            var deadline = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < deadline, "The condition did not come true in time.");
+                Thread.Sleep(50);
+            }
         }
 
         /// <summary>The screen printed from now on, after waiting the given time.</summary>
