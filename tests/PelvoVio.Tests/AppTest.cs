@@ -31,7 +31,15 @@ namespace PelvoVio.Tests
         protected readonly string DataFolder = Directory.CreateTempSubdirectory("pelvovio").FullName;
         readonly WebApplication server;
         readonly StringWriter screen = new StringWriter();
+        readonly TextWriter phoneScreen;
         int mark;
+
+        /// <summary>All that the phone printed so far.</summary>
+        string Printed()
+        {
+            lock (phoneScreen)
+                return screen.ToString();
+        }
 
         protected AppTest()
         {
@@ -45,7 +53,7 @@ namespace PelvoVio.Tests
             Environment.SetEnvironmentVariable("PELVOVIO_UPLOAD_URL", url + "/WebServices/UploadImgHandler");
             Data = server.Services.GetRequiredService<HrmsData>();
             Service = new Hrms(Data);
-            Phone.Screen = TextWriter.Synchronized(screen);
+            Phone.Screen = phoneScreen = TextWriter.Synchronized(screen);
             App.currUser = new Model.User();
         }
 
@@ -65,7 +73,7 @@ namespace PelvoVio.Tests
             var deadline = DateTime.Now.AddSeconds(seconds);
             while (DateTime.Now < deadline)
             {
-                var shown = screen.ToString();
+                var shown = Printed();
                 var at = shown.IndexOf(text, mark, StringComparison.Ordinal);
                 if (at >= 0)
                 {
@@ -75,7 +83,7 @@ namespace PelvoVio.Tests
                 }
                 Thread.Sleep(50);
             }
-            throw new Xunit.Sdk.XunitException($"Not on screen: {text}\n--- screen since last wait ---\n{screen.ToString().Substring(mark)}");
+            throw new Xunit.Sdk.XunitException($"Not on screen: {text}\n--- screen since last wait ---\n{Printed().Substring(mark)}");
         }
 
         protected static void Eventually(Func<bool> condition, int seconds = 15)
@@ -91,9 +99,9 @@ namespace PelvoVio.Tests
         /// <summary>The screen printed from now on, after waiting the given time.</summary>
         protected string After(int milliseconds)
         {
-            var from = screen.ToString().Length;
+            var from = Printed().Length;
             Thread.Sleep(milliseconds);
-            return screen.ToString().Substring(from);
+            return Printed().Substring(from);
         }
 
         protected void LogIn(string username = "alice", string password = "alice123")
