@@ -51,17 +51,18 @@ namespace Android.Content.PM
     {
         static readonly XNamespace android = "http://schemas.android.com/apk/res/android";
 
-        /// <summary>Reads the installed app's Properties/AndroidManifest.xml.</summary>
+        /// <summary>The installed app's Properties/AndroidManifest.xml.</summary>
+        static XElement Manifest => XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Properties", "AndroidManifest.xml")).Root;
+
+        internal static string InstalledPackage => (string)Manifest.Attribute("package");
+
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {
-            var manifest = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Properties", "AndroidManifest.xml")).Root;
+            var manifest = Manifest;
             if ((string)manifest.Attribute("package") != packageName)
                 throw new InvalidOperationException("Package not installed: " + packageName);
             return new PackageInfo { PackageName = packageName, VersionName = (string)manifest.Attribute(android + "versionName") };
         }
-
-        internal static string InstalledPackage =>
-            (string)XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Properties", "AndroidManifest.xml")).Root.Attribute("package");
     }
 }
 

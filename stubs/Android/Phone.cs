@@ -32,6 +32,7 @@ namespace AndroidStub
         static readonly Queue<object> questions = new Queue<object>();
         static readonly object subscriber = new object();
         static Thread uiThread;
+        static Timer display;
         static bool listening;
         static string shown, candidate;
 
@@ -48,11 +49,7 @@ namespace AndroidStub
                 shown = candidate = null;
                 Start(activity);
             });
-            StartTimer(TimeSpan.FromMilliseconds(100), () =>
-            {
-                Refresh();
-                return true;
-            }, once: "display");
+            display = display ?? new Timer(_ => Post(Refresh), null, 100, 100);
         }
 
         /// <summary>Launches the app, then takes touch commands a line at a time until the input ends or says quit.</summary>
@@ -126,14 +123,9 @@ namespace AndroidStub
             idle.Wait();
         }
 
-        static readonly HashSet<string> named = new HashSet<string>();
-
         /// <summary>Calls back on the UI thread after each interval while the callback returns true.</summary>
-        public static void StartTimer(TimeSpan interval, Func<bool> callback, string once = null)
+        public static void StartTimer(TimeSpan interval, Func<bool> callback)
         {
-            lock (timers)
-                if (once != null && !named.Add(once))
-                    return;
             Timer timer = null;
             timer = new Timer(_ => Post(() =>
             {
