@@ -58,8 +58,15 @@ namespace AndroidStub
             Launch(app);
             string line;
             while ((line = input.ReadLine()) != null && line.Trim() != "quit")
-                if (line.Trim().Length > 0)
-                    Execute(line);
+                try
+                {
+                    if (line.Trim().Length > 0)
+                        Execute(line);
+                }
+                catch (Exception e)
+                {
+                    Screen.WriteLine("cannot: " + e.Message);
+                }
         }
 
         public static void Post(Action action)
@@ -367,6 +374,11 @@ namespace AndroidStub
         static void Touch(string command, string rest)
         {
             var page = Application.Current?.MainPage == null ? null : Current(Application.Current.MainPage);
+            if (page == null && command != "show" && command != "back")
+            {
+                Screen.WriteLine("not on the screen: " + rest);
+                return;
+            }
             switch (command)
             {
                 case "show":
