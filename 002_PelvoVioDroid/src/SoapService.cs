@@ -43,31 +43,29 @@ namespace PelvoVio.Droid
         /// </summary>
         public string ValidateUser(string username, string password)
         {
+            LoginResult result;
             try
             {
-                LoginResult result = webService.Login(username, password);
-
-                if (result.LoginStatus == "OK")
-                {
-                    App.currUser.FullName = result.FullName;
-                    App.currUser.LoginDateTime = result.LoginDateTime;
-                    App.currUser.Username = username;
-                    App.currUser.Password = password;
-                    App.currUser.UserUID = result.UserUID;
-                    App.currUser.UserGroupUID = result.UserGroupUID;
-                }
-
-                return result.LoginStatus;
-
+                result = webService.Login(username, password);
             }
             catch (Exception)
             {
-                // If the first attempt throws, the login is sent a second time. This retry never
-                // updates App.currUser, even when it succeeds, and an exception from it propagates
-                // to the caller.
-                LoginResult result = webService.Login(username, password);
-                return result.LoginStatus;
+                // If the first attempt throws, the login is sent a second time, and an exception
+                // from it propagates to the caller.
+                result = webService.Login(username, password);
             }
+
+            if (result.LoginStatus == "OK")
+            {
+                App.currUser.FullName = result.FullName;
+                App.currUser.LoginDateTime = result.LoginDateTime;
+                App.currUser.Username = username;
+                App.currUser.Password = password;
+                App.currUser.UserUID = result.UserUID;
+                App.currUser.UserGroupUID = result.UserGroupUID;
+            }
+
+            return result.LoginStatus;
 
         }
 
@@ -175,8 +173,8 @@ namespace PelvoVio.Droid
         }
 
         /// <summary>
-        /// This maps through FromAttendanceDetailsListResult. In that mapper the project UID lands
-        /// in ProjectName, and SiteStatusName and NickName stay unset.
+        /// This maps through FromAttendanceDetailsListResult. In that mapper SiteStatusName,
+        /// ProjectName and NickName stay unset.
         /// </summary>
         public ObservableCollection<Attendance> getAttendanceDetailsList(string strUserUID)
         {
@@ -329,7 +327,7 @@ namespace PelvoVio.Droid
         }
 
         /// <summary>
-        /// strProjectUID is written to ProjectName and strProjectNo to ProjectNo.
+        /// strProjectUID is written to ProjectUID and strProjectNo to ProjectNo.
         /// ToAttendanceDetailsListResult reverses the same pairing, so a round trip keeps the
         /// values in place.
         /// </summary>
@@ -342,7 +340,7 @@ namespace PelvoVio.Droid
                 Status = attendanceDetailsList.strStatus,
                 Time = attendanceDetailsList.strTime,
                 SiteStatus = attendanceDetailsList.strSiteStatus,
-                ProjectName = attendanceDetailsList.strProjectUID,
+                ProjectUID = attendanceDetailsList.strProjectUID,
                 ProjectNo = attendanceDetailsList.strProjectNo
             };
         }
@@ -356,7 +354,7 @@ namespace PelvoVio.Droid
                 strStatus = attendanceDetailsList.Status,
                 strTime = attendanceDetailsList.Time,
                 strSiteStatus = attendanceDetailsList.SiteStatus,
-                strProjectUID = attendanceDetailsList.ProjectName,
+                strProjectUID = attendanceDetailsList.ProjectUID,
                 strProjectNo = attendanceDetailsList.ProjectNo,
                 
             };

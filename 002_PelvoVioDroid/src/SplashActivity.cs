@@ -26,8 +26,10 @@ namespace PelvoVio.Droid
             Log.Debug(TAG, "SplashActivity.OnCreate");
             SetContentView(Resource.Layout.splashscreen);
             // The delay runs on a pool thread so OnCreate returns and the splash layout can draw
-            // during the wait.
-            System.Threading.ThreadPool.QueueUserWorkItem(o => LoadActivity());
+            // during the wait. It is queued on the first create only: an activity recreated after
+            // a configuration change gets a saved state, and the first launch is still pending.
+            if (savedInstanceState == null)
+                System.Threading.ThreadPool.QueueUserWorkItem(o => LoadActivity());
 
             // Animates an int from 18 to 44. The update handler reads the value but does nothing
             // else with it.
@@ -57,6 +59,9 @@ namespace PelvoVio.Droid
         /// </summary>
         public override void OnWindowFocusChanged(bool hasFocus) 
         {
+            base.OnWindowFocusChanged(hasFocus);
+            if (!hasFocus)
+                return;
             var ImgVw = FindViewById<ImageView>(Resource.Id.imageView);
             AnimationDrawable splashAnimation = (AnimationDrawable)ImgVw.Drawable;
             splashAnimation.Start();

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using HrmsService;
 using Xamarin.Forms;
 using Xunit;
 
@@ -76,6 +78,34 @@ namespace PelvoVio.Tests
             Assert.Equal(Alice, App.currUser.UserUID);
             Assert.Equal("alice", App.currUser.Username);
             Eventually(() => login.FindByName<Entry>("txtUsername").Text == "" && login.FindByName<Entry>("txtPassword").Text == "");
+        }
+
+        [Fact]
+        public void LogIn_RetriedAfterAFailedFirstTry_FillsTheUser()
+        {
+            Launch();
+            WaitFor("Version 1.0");
+            Data.Users = new UsersFailingOnce(Data.Users);
+            Do("type Username alice", "type Password alice123", "tap LOGIN");
+            WaitFor("tabs: [Menu] Profile");
+            Assert.Equal(Alice, App.currUser.UserUID);
+        }
+
+        /// <summary>The service's users, failing the first look-up.</summary>
+        class UsersFailingOnce : List<HrmsData.User>, IEnumerable<HrmsData.User>
+        {
+            bool failed;
+            public UsersFailingOnce(IEnumerable<HrmsData.User> users) : base(users) { }
+
+            IEnumerator<HrmsData.User> IEnumerable<HrmsData.User>.GetEnumerator()
+            {
+                if (!failed)
+                {
+                    failed = true;
+                    throw new InvalidOperationException("The user store is busy.");
+                }
+                return GetEnumerator();
+            }
         }
 
         [Fact]
