@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Xml.Serialization;
 using Xamarin.Forms;
 using PelvoVio.Views;
 using PelvoVio.Model;
@@ -34,7 +36,10 @@ namespace PelvoVio
 
         public static void SetUserDetails(User user)
         {
-            App.Current.Properties["user"] = user;
+            // Application.Properties keeps only primitive values, so the user is stored as XML.
+            var xml = new StringWriter();
+            new XmlSerializer(typeof(User)).Serialize(xml, user);
+            App.Current.Properties["user"] = xml.ToString();
             currUser = user;
             App.Current.SavePropertiesAsync();
         }
@@ -45,14 +50,16 @@ namespace PelvoVio
             App.Current.Properties["user"] = currUser;
             // Removes every key, "IsLoggedIn" included, so the next start shows login.
             App.Current.Properties.Clear();
+            App.Current.SavePropertiesAsync();
         }
 
         public static void checkStatus()
         {
-            // Opens the tabs only when "IsLoggedIn" is stored and converts to true; a missing key
-            // shows login.
+            // Opens the tabs for the stored user only when "IsLoggedIn" is stored and converts to
+            // true; a missing key shows login.
             if (App.Current.Properties.ContainsKey("IsLoggedIn") && Convert.ToBoolean(App.Current.Properties["IsLoggedIn"]) == true)
             {               
+                currUser = (User)new XmlSerializer(typeof(User)).Deserialize(new StringReader((string)App.Current.Properties["user"]));
                 SetNavPage();
             }
             else

@@ -116,9 +116,11 @@ namespace PelvoVio
                 // as the error text.
                 if (strResult == "OK")
                 {
-                    // On success the bar fills over one second, then waits one more second, then
-                    // navigation starts. The bar and the fields are reset afterwards, in case this
-                    // page is shown again.
+                    // On success the user is stored as logged in for the next start, the bar
+                    // fills over one second, then waits one more second, then navigation starts.
+                    // The bar and the fields are reset afterwards, in case this page is shown again.
+                    App.Current.Properties["IsLoggedIn"] = true;
+                    App.SetUserDetails(App.currUser);
                     await loadOverlay.ProgressTo(1, 1000, Easing.Linear);
                     await System.Threading.Tasks.Task.Delay(1000);
                     App.SetNavPage();

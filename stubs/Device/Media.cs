@@ -1,9 +1,12 @@
-// Stand-in for Plugin.Media: the camera. PELVOVIO_CAMERA=off means the phone has none; a photo
-// is a blank placeholder image written to the app's data folder.
+// Stand-in for Plugin.Media: the camera. PELVOVIO_CAMERA=off means the phone has none; taking a
+// photo asks for the camera and storage permissions and fails without them; a photo is a blank
+// placeholder image written to the app's data folder.
 using System;
 using System.IO;
 using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
+using Plugin.Permissions;
+using Plugin.Permissions.Abstractions;
 
 namespace Plugin.Media.Abstractions
 {
@@ -40,6 +43,9 @@ namespace Plugin.Media
         {
             if (!IsCameraAvailable)
                 throw new NotSupportedException("No camera available.");
+            if (CrossPermissions.Current.RequestPermissionAsync<CameraPermission>().Result != PermissionStatus.Granted
+                || CrossPermissions.Current.RequestPermissionAsync<StoragePermission>().Result != PermissionStatus.Granted)
+                throw new UnauthorizedAccessException("Camera and storage permissions are required.");
             var dir = Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "Pictures");
             Directory.CreateDirectory(dir);
             var path = Path.Combine(dir, "IMG_" + DateTime.Now.ToString("yyyyMMdd_HHmmss_fff") + ".png");

@@ -43,7 +43,7 @@ namespace PelvoVio.Tests
 
         protected AppTest()
         {
-            foreach (var setting in new[] { "PELVOVIO_NETWORK", "PELVOVIO_LOCATION", "PELVOVIO_ADDRESS", "PELVOVIO_CAMERA" })
+            foreach (var setting in new[] { "PELVOVIO_NETWORK", "PELVOVIO_LOCATION", "PELVOVIO_ADDRESS", "PELVOVIO_CAMERA", "PELVOVIO_PERMISSIONS" })
                 Environment.SetEnvironmentVariable(setting, null);
             Environment.SetEnvironmentVariable("PELVOVIO_DATA", DataFolder);
             server = Program.Build(new[] { "--urls", "http://127.0.0.1:0" });

@@ -13,21 +13,21 @@ namespace PelvoVio.Tests
         {
             Launch();
             WaitFor("Version 1.0");
-            var user = new Model.User { FullName = "Alice Tan" };
+            var user = new Model.User { FullName = "Alice Tan", UserUID = Alice };
             Phone.Invoke(() => App.SetUserDetails(user));
             Assert.Same(user, App.currUser);
-            Assert.Same(user, Application.Current.Properties["user"]);
-
-            Phone.Invoke(App.ClearUserDetails);
-            Assert.Null(App.currUser);
-            Assert.Empty(Application.Current.Properties);
-
             Phone.Invoke(() =>
             {
                 Application.Current.Properties["IsLoggedIn"] = true;
                 App.checkStatus();
             });
             Assert.IsType<AppShell>(Application.Current.MainPage);
+            Assert.Equal(("Alice Tan", Alice), (App.currUser.FullName, App.currUser.UserUID));
+
+            Phone.Invoke(App.ClearUserDetails);
+            Assert.Null(App.currUser);
+            Assert.Empty(Application.Current.Properties);
+
             Phone.Invoke(() =>
             {
                 Application.Current.Properties["IsLoggedIn"] = false;

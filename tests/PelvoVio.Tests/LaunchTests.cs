@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.IO;
-using System.Runtime.Serialization;
 using Xunit;
 
 namespace PelvoVio.Tests
@@ -21,12 +18,14 @@ namespace PelvoVio.Tests
         }
 
         [Fact]
-        public void IsLoggedInStored_OpensTheTabs()
+        public void LoggedIn_NextStartOpensTheTabsForTheStoredUser()
         {
-            using (var file = File.Create(Path.Combine(DataFolder, "PropertyStore.forms")))
-                new DataContractSerializer(typeof(Dictionary<string, object>)).WriteObject(file, new Dictionary<string, object> { ["IsLoggedIn"] = true });
+            LogIn();
+            App.currUser = new Model.User();
             Launch();
             WaitFor("tabs: [Menu] Profile");
+            Assert.Equal(Alice, App.currUser.UserUID);
+            WaitFor("picker ddlProject Select Project: P-1001 / P-1002");
         }
     }
 }

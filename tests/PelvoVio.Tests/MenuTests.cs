@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using PelvoVio.Views;
 using Xamarin.Forms;
@@ -20,6 +21,7 @@ namespace PelvoVio.Tests
             WaitFor("label lblSiteStatus On Site");
             WaitFor("button btnCheckIn Check In (disabled)\nbutton btnCheckOut Check Out\n");
             WaitFor("row: 2026-12-14 08:00:00 | 1 | On Site | P-1001");
+            Assert.Equal(Project1001, App.DataManager.getAttendanceDetailsList(Alice).Single().ProjectUID);
         }
 
         [Fact]
@@ -56,6 +58,24 @@ namespace PelvoVio.Tests
             Assert.Equal("1", record.Status);
             Assert.Equal("Long: -103.8500, Lat: 1.2893", record.Coordinates);
             Assert.Equal("Name : Harbour Front, SubLocality : Downtown, Locality : Central, PostalCode : 018989, Area : Central Region, Country : Singapore", record.Location);
+        }
+
+        [Fact]
+        public void CheckIn_InACommaLanguageWithFewDecimals_SendsThePositionWithAPoint()
+        {
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                LogIn();
+                WaitFor("picker ddlSiteStatus Select Site Status: On Site");
+                Do("set PELVOVIO_LOCATION 1.5,103.85007198", "pick ddlProject 0", "pick ddlSiteStatus 0", "tap Check In");
+                WaitFor("alert: Info: Successfully Check In");
+                Assert.Equal("Long: 103.8500, Lat: 1.5", Data.Attendance.Single().Coordinates);
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
         }
 
         [Fact]
@@ -98,6 +118,8 @@ namespace PelvoVio.Tests
             Do("Yes");
             WaitFor("(MainPage) ==");
             Assert.Null(App.currUser.UserUID);
+            Launch();
+            WaitFor("(MainPage) ==");
         }
     }
 }

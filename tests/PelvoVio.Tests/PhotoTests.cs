@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using AndroidStub;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using PelvoVio.Views.Tasks;
 using Xamarin.Forms;
 using Xunit;
@@ -23,16 +25,33 @@ namespace PelvoVio.Tests
         {
             OpenPhotoPage("1");
             WaitFor("picker ddlSiteStatus Select Site Status: On Site / Off Site / Standby; selected: none");
-            Do("tap CAPTURE");
+            Do("set PELVOVIO_LOCATION 1.5,103.25", "tap CAPTURE");
             WaitFor("row: 1 | image (photo)");
             Do("pick ddlSiteStatus 1", "tap SUBMIT");
             WaitFor("== HRMS (MenuPage) ==");
             var record = Data.Attendance.Single();
             Assert.Equal(("1", Alice, null, "E5F6A7B8-C9D0-4E1F-2A3B-4C5D6E7F8A12"), (record.Status, record.EmpUID, record.ProjectUID, record.SiteStatus));
+            Assert.Equal("Long: 103.25, Lat: 1.5", record.Coordinates);
             var image = Data.Images.Single();
             Assert.Equal((record.UID, "1", "1"), (image.CheckInUID, image.Seq, image.Type));
             var photo = Directory.GetFiles(Path.Combine(DataFolder, "Pictures")).Single();
             Assert.Equal(File.ReadAllBytes(photo), Data.Uploads[image.FileName]);
+        }
+
+        [Fact]
+        public void PhotoCheckIn_ImageRecordRejected_DoesNotCheckIn()
+        {
+            var elsewhere = HrmsService.Program.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            elsewhere.Start();
+            Environment.SetEnvironmentVariable("PELVOVIO_UPLOAD_URL", elsewhere.Urls.First() + "/WebServices/UploadImgHandler");
+            OpenPhotoPage("1");
+            Do("tap CAPTURE");
+            WaitFor("row: 1 | image (photo)");
+            Do("pick ddlSiteStatus 1", "tap SUBMIT");
+            Eventually(() => elsewhere.Services.GetRequiredService<HrmsService.HrmsData>().Uploads.Count == 1);
+            Assert.DoesNotContain("MenuPage", After(1500));
+            Assert.Empty(Data.Attendance);
+            elsewhere.StopAsync().Wait();
         }
 
         [Fact]
@@ -75,6 +94,15 @@ namespace PelvoVio.Tests
             OpenPhotoPage("1");
             Do("set PELVOVIO_CAMERA off", "tap CAPTURE");
             WaitFor("alert: No Camera: :( No camera available.");
+        }
+
+        [Fact]
+        public void PhotoPage_WithPermissionsTurnedDown_AsksForThemAndTakesNoPhoto()
+        {
+            OpenPhotoPage("1");
+            Do("set PELVOVIO_PERMISSIONS denied", "tap CAPTURE");
+            WaitFor("alert: Info: Need permission for camera and storage");
+            Assert.DoesNotContain("FATAL", After(500));
         }
 
         [Fact]

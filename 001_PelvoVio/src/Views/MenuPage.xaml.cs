@@ -3,6 +3,7 @@ using PelvoVio.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using PelvoVio.Model;
@@ -377,20 +378,21 @@ namespace PelvoVio.Views
                             {
                                 lblLocation.Text += string.Format("Time: {0} \nLat: {1} \nLong: {2} \nAltitude: {3} \nAltitude Accuracy: {4} \nAccuracy: {5} \nHeading: {6} \nSpeed: {7}", position.Timestamp, position.Latitude, position.Longitude, position.Altitude, position.AltitudeAccuracy, position.Accuracy, position.Heading, position.Speed);
 
-                                var sLong = Convert.ToString(position.Longitude);
-                                var sLat = Convert.ToString(position.Latitude);
+                                var sLong = Convert.ToString(position.Longitude, CultureInfo.InvariantCulture);
+                                var sLat = Convert.ToString(position.Latitude, CultureInfo.InvariantCulture);
                                 int indexLongitude = sLong.IndexOf(".");
                                 int indexLatitude = sLat.IndexOf(".");
                                 // Keeps four digits after the decimal point by cutting, not
-                                // rounding. For 103.819836 the "." is at index 3, so Substring(0,
-                                // 8) gives "103.8198". The string needs at least four digits after
-                                // the point.
-                                var fLong = sLong.Substring(0, indexLongitude + 5);
-                                var fLat = sLat.Substring(0, indexLatitude + 5);
+                                // rounding, written with "." whatever the device's language. For
+                                // 103.819836 the "." is at index 3, so Substring(0, 8) gives
+                                // "103.8198". Fewer digits after the point are kept whole.
+                                var fLong = sLong.Substring(0, Math.Min(sLong.Length, indexLongitude + 5));
+                                var fLat = sLat.Substring(0, Math.Min(sLat.Length, indexLatitude + 5));
 
                                 strCoordinates = string.Format("Long: {0}, Lat: {1}", fLong, fLat);
                             }
 
+                            strLocation = null;
                             var addresses = await locator.GetAddressesForPositionAsync(position, null);
                             if (addresses == null || addresses.Count() == 0)
                             {
@@ -406,8 +408,8 @@ namespace PelvoVio.Views
                             }
 
                             // lblLocation is overwritten with the short address, replacing the
-                            // detailed text built above. strLocation keeps its previous value when
-                            // no address was found.
+                            // detailed text built above. strLocation is null when no address was
+                            // found.
                             lblCoordinate.Text = strCoordinates;
                             lblLocation.Text = strLocation;
                             CheckInTime.Text = strTimeStamp;
@@ -475,6 +477,7 @@ namespace PelvoVio.Views
                         }
                         catch (Exception ex)
                         {
+                            btnCheckIn.IsEnabled = true;
                             // Asks to turn on location only when the device has no last known
                             // position. The failure is logged either way, with the permission
                             // status and the device labels, their prefixes included.
@@ -483,14 +486,12 @@ namespace PelvoVio.Views
                                 await DisplayAlert("Error", "Please turn on Location", "OK");
                             }
                             App.DataManager.Log("Check In", "btnCheckIn_Clicked", ex.ToString(), status.ToString(),null,null,lblMfg.Text,lblMdl.Text,lblPlt.Text,lblVer.Text,App.currUser.UserUID);
-                           
                         }
                         finally
                         {
-                            // Runs on every path, so the button is re-enabled and the spinner
-                            // stops.
+                            // Runs on every path, so the spinner stops. The button is re-enabled by
+                            // the catch above, or else by the reload a second later.
                             IsLoading = false;
-                            btnCheckIn.IsEnabled = true;
 
                         }
 
@@ -502,8 +503,8 @@ namespace PelvoVio.Views
             }
             catch (Exception ex)
             {
-                // Errors outside the location block are shown only when offline. Otherwise they
-                // are dropped.
+                // Errors outside the location block are shown, and when offline the missing
+                // connection is named too.
                 if (Connectivity.NetworkAccess == NetworkAccess.None)
                 {
                     await DisplayAlert("Error", ex.Message, "OK");
@@ -512,6 +513,7 @@ namespace PelvoVio.Views
                 }
                 else
                 {
+                    await DisplayAlert("Error", ex.Message, "OK");
                     return;
                 }
             }
@@ -577,18 +579,19 @@ namespace PelvoVio.Views
                             {
                                 lblLocation.Text += string.Format("Time: {0} \nLat: {1} \nLong: {2} \nAltitude: {3} \nAltitude Accuracy: {4} \nAccuracy: {5} \nHeading: {6} \nSpeed: {7}", position.Timestamp, position.Latitude, position.Longitude, position.Altitude, position.AltitudeAccuracy, position.Accuracy, position.Heading, position.Speed);
 
-                                var sLong = Convert.ToString(position.Longitude);
-                                var sLat = Convert.ToString(position.Latitude);
+                                var sLong = Convert.ToString(position.Longitude, CultureInfo.InvariantCulture);
+                                var sLat = Convert.ToString(position.Latitude, CultureInfo.InvariantCulture);
                                 int indexLongitude = sLong.IndexOf(".");
                                 int indexLatitude = sLat.IndexOf(".");
                                 // Same cut as in check-in, four digits after the point with no
                                 // rounding. For example, -6.2087634 becomes "-6.2087".
-                                var fLong = sLong.Substring(0, indexLongitude + 5);
-                                var fLat = sLat.Substring(0, indexLatitude + 5);
+                                var fLong = sLong.Substring(0, Math.Min(sLong.Length, indexLongitude + 5));
+                                var fLat = sLat.Substring(0, Math.Min(sLat.Length, indexLatitude + 5));
 
                                 strCoordinates = string.Format("Long: {0}, Lat: {1}", fLong, fLat);
                             }
 
+                            strLocation = null;
                             var addresses = await locator.GetAddressesForPositionAsync(position, null);
                             if (addresses == null || addresses.Count() == 0)
                             {
@@ -666,17 +669,16 @@ namespace PelvoVio.Views
                         }
                         catch (Exception ex)
                         {
+                            btnCheckOut.IsEnabled = true;
                             if (await Xamarin.Essentials.Geolocation.GetLastKnownLocationAsync() == null)
                             {
                                 await DisplayAlert("Error", "Please turn on Location", "OK");
                             }
                             App.DataManager.Log("Check Out", "btnCheckOut_Clicked", ex.ToString(), status.ToString(), null, null, lblMfg.Text, lblMdl.Text, lblPlt.Text, lblVer.Text, App.currUser.UserUID);
-                       
                         }
                         finally
                         {
                             IsLoading = false;
-                            btnCheckOut.IsEnabled = true;
 
                         }
 
@@ -696,6 +698,7 @@ namespace PelvoVio.Views
                 }
                 else
                 {
+                    await DisplayAlert("Error", ex.Message, "OK");
                     return;
                 }
             }
@@ -733,7 +736,9 @@ namespace PelvoVio.Views
 
                 if (answer)
                 {
-                    // A blank User replaces the signed-in one before the login page is shown.
+                    // The stored login is cleared and a blank User replaces the signed-in one
+                    // before the login page is shown.
+                    App.ClearUserDetails();
                     App.currUser = new User();
 
                     Application.Current.MainPage = new MainPage();

@@ -141,8 +141,9 @@ namespace PelvoVio.Views.Profile
                 var isSave = await DisplayAlert("Log Out", "Are you sure to log out?", "Yes", "No");
                 if (isSave)
                 {
-                    // The current user is replaced with an empty User, and swapping MainPage drops
-                    // this page and its navigation stack.
+                    // The stored login is cleared, the current user is replaced with an empty
+                    // User, and swapping MainPage drops this page and its navigation stack.
+                    App.ClearUserDetails();
                     App.currUser = new User();
                     Application.Current.MainPage = new MainPage();
                 }

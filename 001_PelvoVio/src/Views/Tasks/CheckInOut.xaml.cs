@@ -6,6 +6,7 @@ using Plugin.Permissions.Abstractions;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -147,6 +148,16 @@ namespace PelvoVio.Views.Tasks
                 }
                 status = await CrossPermissions.Current.RequestPermissionAsync<StoragePermission>();
             }
+            var cameraStatus = await CrossPermissions.Current.CheckPermissionStatusAsync<CameraPermission>();
+            if (cameraStatus != PermissionStatus.Granted)
+            {
+                cameraStatus = await CrossPermissions.Current.RequestPermissionAsync<CameraPermission>();
+            }
+            if (status != PermissionStatus.Granted || cameraStatus != PermissionStatus.Granted)
+            {
+                await DisplayAlert("Info", "Need permission for camera and storage", "OK");
+                return;
+            }
 
             // The limit check comes after the permission prompt, so the prompt can still appear
             // once the limit is reached.
@@ -223,19 +234,20 @@ namespace PelvoVio.Views.Tasks
                             lblLocation.Text += string.Format("Time: {0} \nLat: {1} \nLong: {2} \nAltitude: {3} \nAltitude Accuracy: {4} \nAccuracy: {5} \nHeading: {6} \nSpeed: {7}",
                                                                     position.Timestamp, position.Latitude, position.Longitude, position.Altitude, position.AltitudeAccuracy, position.Accuracy, position.Heading, position.Speed);
 
-                            // Coordinates are cut, not rounded, to four decimal places. For
-                            // example, longitude 121.123456 has "." at index 3, and Substring(0,
-                            // 8) gives "121.1234". A value with fewer than four decimal digits
-                            // throws here, and that exception ends up in the catch below.
-                            var poslong = Convert.ToString(position.Longitude);
-                            var poslat = Convert.ToString(position.Latitude);
+                            // Coordinates are cut, not rounded, to four decimal places, written
+                            // with "." whatever the device's language. For example, longitude
+                            // 121.123456 has "." at index 3, and Substring(0, 8) gives "121.1234".
+                            // A value with fewer than four decimal digits is kept whole.
+                            var poslong = Convert.ToString(position.Longitude, CultureInfo.InvariantCulture);
+                            var poslat = Convert.ToString(position.Latitude, CultureInfo.InvariantCulture);
                             int longlength = poslong.IndexOf(".");
                             int latlength = poslat.IndexOf(".");
-                            var strlongFin = poslong.Substring(0, longlength + 5);
-                            var strlatFin = poslat.Substring(0, latlength + 5);
+                            var strlongFin = poslong.Substring(0, Math.Min(poslong.Length, longlength + 5));
+                            var strlatFin = poslat.Substring(0, Math.Min(poslat.Length, latlength + 5));
                             strCoordinates = string.Format("Long: {0}, Lat: {1}", strlongFin, strlatFin);
                         }
 
+                        strLocation = null;
                         var address = await locator.GetAddressesForPositionAsync(position);
                         if (address == null || address.Count() == 0)
                             lblLocation.Text += "Unable to find address";
@@ -248,8 +260,8 @@ namespace PelvoVio.Views.Tasks
                             lblLocation.Text += "\nSubThoroughfare = " + geoaddress.SubThoroughfare + "\nAdminArea=" + geoaddress.AdminArea
                                 + "\nSubAdminArea=" + geoaddress.SubAdminArea + "\nSubLocality=" + geoaddress.SubLocality + "\nFeatureName=" + geoaddress.FeatureName + " ";
 
-                            // strLocation is only set when an address is found. Otherwise it keeps
-                            // any earlier value.
+                            // strLocation is only set when an address is found. Otherwise it stays
+                            // null.
                             strLocation = string.Format("Name : {0}, SubLocality : {1}, Locality : {2}, PostalCode : {3}, Area : {4}, Country : {5}",
                                                               geoaddress.FeatureName, geoaddress.SubLocality, geoaddress.Locality, geoaddress.PostalCode, geoaddress.AdminArea, geoaddress.CountryName);
                         }
@@ -274,12 +286,12 @@ namespace PelvoVio.Views.Tasks
 
                     // The same log is written on success and failure. The error text is null on
                     // success, and the hidden device labels supply the device details.
-                    App.DataManager.Log("Check In/Out", "btnImage_Clicked", null, status2.ToString(), status.ToString(), status.ToString(),
+                    App.DataManager.Log("Check In/Out", "btnImage_Clicked", null, status2.ToString(), status.ToString(), cameraStatus.ToString(),
                         lblMfg.Text, lblMdl.Text, lblPlt.Text, lblVer.Text, App.currUser.UserUID);
                 }
                 catch (Exception ex)
                 {
-                    App.DataManager.Log("Check In/Out", "btnImage_Clicked", ex.ToString(), status2.ToString(), status.ToString(), status.ToString(),
+                    App.DataManager.Log("Check In/Out", "btnImage_Clicked", ex.ToString(), status2.ToString(), status.ToString(), cameraStatus.ToString(),
                         lblMfg.Text, lblMdl.Text, lblPlt.Text, lblVer.Text, App.currUser.UserUID);
                     await DisplayAlert("Error", "Please turn on Location Information and make sure you are having stable internet connection.", "OK");
                     // imageCount is left unchanged on failure, so the capture button is re-enabled
@@ -415,11 +427,9 @@ namespace PelvoVio.Views.Tasks
                                if (result == "OK")
                                {
                                    // UploadImage sets strFilename as a side effect, so it must run
-                                   // before this call. The value returned here is overwritten on
-                                   // the next line, so responseCode holds the HTTP status name of
-                                   // the last image's upload.
+                                   // before this call. responseCode holds the service's answer to
+                                   // the last image record, so a rejected record stops the check-in.
                                    responseCode = App.DataManager.CheckInOutImg(strUID, strFilename, strCoordinates, strLocation, strCheckInOut, strTimeStamp, lstImages.ElementAt(jj).TaskName);
-                                   responseCode = result;
                                }
                                else
                                {
@@ -453,7 +463,9 @@ namespace PelvoVio.Views.Tasks
                                {
                                    // The return below leaves only this lambda. The finally block
                                    // clears the loading flags once the background work ends, and
-                                   // the pop to root follows 900 ms later on the main thread.
+                                   // the pop to root follows 900 ms later on the main thread;
+                                   // Submit stays disabled until then.
+                                   btnCheckInOut.IsEnabled = false;
                                    await WaitAndExecute(900, () => Navigation.PopToRootAsync());
                                });
                                return;
@@ -508,7 +520,6 @@ namespace PelvoVio.Views.Tasks
                                 if (result == "OK")
                                 {
                                     responseCode = App.DataManager.CheckInOutImg(strUID, strFilename, strCoordinates, strLocation, strCheckInOut, strTimeStamp, lstImages.ElementAt(jj).TaskName);
-                                    responseCode = result;
                                 }
 
                                 else
@@ -537,6 +548,7 @@ namespace PelvoVio.Views.Tasks
                             {
                                 Device.BeginInvokeOnMainThread(async () =>
                                 {
+                                    btnCheckInOut.IsEnabled = false;
                                     await WaitAndExecute(900, () => Navigation.PopToRootAsync());
                                 });
                                 return;
@@ -569,15 +581,15 @@ namespace PelvoVio.Views.Tasks
         private string UploadImage(TaskImage taskImg)
         {
             var _url = Environment.GetEnvironmentVariable("PELVOVIO_UPLOAD_URL") ?? "https://uploads.example/WebServices/UploadImgHandler";
-            var formData = new MultipartFormDataContent();
+            using var formData = new MultipartFormDataContent();
             
             // The form field name and file name are passed already wrapped in double quotes.
             formData.Add(new StreamContent(taskImg.mediaFile.GetStream()), "\"file\"", "\"" + taskImg.mediaFile.Path + "\"");
 
-            var client = new HttpClient();
+            using var client = new HttpClient();
 
             var uri = _url + "?uploadType=images&passcode=YOUR_PASSCODE&userUID=" + App.currUser.UserUID;
-            var resp = client.PostAsync(uri, formData).Result;
+            using var resp = client.PostAsync(uri, formData).Result;
             var code = resp.StatusCode.ToString();
 
             using (var r = resp.Content)
@@ -594,13 +606,13 @@ namespace PelvoVio.Views.Tasks
         private string UploadReport(TaskImage taskImg, ref string strTmpFileNm)
         {
             var _url = "https://reports.example/WebServices/UploadImgHandler";
-            var formData = new MultipartFormDataContent();
+            using var formData = new MultipartFormDataContent();
             formData.Add(new StreamContent(taskImg.mediaFile.GetStream()), "\"file\"", "\"" + taskImg.mediaFile.Path + "\"");
 
-            var client = new HttpClient();
+            using var client = new HttpClient();
 
             var uri = _url + "?uploadType=documents&passcode=YOUR_PASSCODE&userUID=" + App.currUser.UserUID;
-            var resp = client.PostAsync(uri, formData).Result;
+            using var resp = client.PostAsync(uri, formData).Result;
             var code = resp.StatusCode.ToString();
 
             using (var r = resp.Content)
