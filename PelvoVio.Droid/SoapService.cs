@@ -240,11 +240,7 @@ namespace PelvoVio.Droid
             };
         }
 
-        /// <summary>
-        /// This overload converts in the reverse direction; it is selected by its argument type,
-        /// not by its name.
-        /// </summary>
-        private TaskImageResult FromTaskImageResult(TaskImage image)
+        private TaskImageResult ToTaskImageResult(TaskImage image)
         {
             return new TaskImageResult
             {
