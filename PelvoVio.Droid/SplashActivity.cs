@@ -62,8 +62,8 @@ namespace PelvoVio.Droid
             base.OnWindowFocusChanged(hasFocus);
             if (!hasFocus)
                 return;
-            var ImgVw = FindViewById<ImageView>(Resource.Id.imageView);
-            AnimationDrawable splashAnimation = (AnimationDrawable)ImgVw.Drawable;
+            var imageView = FindViewById<ImageView>(Resource.Id.imageView);
+            AnimationDrawable splashAnimation = (AnimationDrawable)imageView.Drawable;
             splashAnimation.Start();
             // With RepeatCount 1 the 10-second animation plays twice, about 20 seconds in total,
             // which is longer than the 5-second delay.
