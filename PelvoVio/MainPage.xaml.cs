@@ -9,7 +9,6 @@ namespace PelvoVio
 
     public partial class MainPage : ContentPage
     {
-        bool bolLoading;
         bool IsLatest;
 
 
@@ -166,15 +165,14 @@ namespace PelvoVio
         {
             rowfirst.Height = new GridLength(50);
 
-            StackLayout yourgrid = new StackLayout();
-            yourgrid = new StackLayout
+            var spacer = new StackLayout
             {
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 HeightRequest = 300
             };
 
-            PopulateData.Children.Add(yourgrid);
+            PopulateData.Children.Add(spacer);
 
             // The scroll runs without being awaited.
             scroll.ScrollToAsync(loadOverlay, ScrollToPosition.Start, true);
