@@ -185,10 +185,9 @@ namespace PelvoVio.Views
             try
             {
                 Attendance = App.DataManager.getAttendanceList(App.currUser.UserUID);
-                int iAttCount = Attendance.Count();
                 // With no records the fields keep whatever earlier loads stored, so the buttons
                 // follow the last known status.
-                if (iAttCount != 0)
+                if (Attendance.Count() != 0)
                 {
                     strUID = Attendance[0].UID;
                     strStatus = Attendance[0].Status;
@@ -260,8 +259,7 @@ namespace PelvoVio.Views
                     ddlSiteStatusList = App.DataManager.getddlSiteStatusList(strSiteStatusUID);
                 }
 
-                int iddlCount = ddlSiteStatusList.Count();
-                if (iddlCount != 0)
+                if (ddlSiteStatusList.Count() != 0)
                 {
                     lblMsg.IsVisible = false;
                     ddlSiteStatus.ItemsSource = ddlSiteStatusList;
@@ -297,8 +295,7 @@ namespace PelvoVio.Views
             try
             {
                 ddlProjectList = App.DataManager.getddlProjectList(App.currUser.UserUID);
-                int iddlCount = ddlProjectList.Count();
-                if (iddlCount != 0)
+                if (ddlProjectList.Count() != 0)
                 {
                     lblMsg.IsVisible = false;
                     ddlProject.ItemsSource = ddlProjectList;
@@ -710,13 +707,13 @@ namespace PelvoVio.Views
         {
             try
             {
-                var getAttendanceList = App.DataManager.getAttendanceDetailsList(App.currUser.UserUID);
-                if (getAttendanceList != null && getAttendanceList.Any())
+                var attendanceDetails = App.DataManager.getAttendanceDetailsList(App.currUser.UserUID);
+                if (attendanceDetails != null && attendanceDetails.Any())
                 {
                     // Replaces the list set by getAttendanceList when details exist. On null or
                     // empty the earlier list stays on screen. The status fields have already been
                     // read from the earlier list.
-                    Attendance = new ObservableCollection<Attendance>(getAttendanceList);
+                    Attendance = new ObservableCollection<Attendance>(attendanceDetails);
                 }
             }
             catch (Exception)
@@ -751,7 +748,7 @@ namespace PelvoVio.Views
             });
         }
 
-        void lblItemName_OnSelectedIndexChanged(System.Object sender, System.EventArgs e)
+        void ddlProject_SelectedIndexChanged(System.Object sender, System.EventArgs e)
         {
             // The continuation runs half a second later on the thread pool and stores the Name of
             // the picked project.
