@@ -138,8 +138,8 @@ namespace PelvoVio.Views.Profile
             // The dialog and the MainPage swap touch the UI, so they run on the main thread.
             Device.BeginInvokeOnMainThread(async () =>
             {
-                var isSave = await DisplayAlert("Log Out", "Are you sure to log out?", "Yes", "No");
-                if (isSave)
+                var answer = await DisplayAlert("Log Out", "Are you sure to log out?", "Yes", "No");
+                if (answer)
                 {
                     // The stored login is cleared, the current user is replaced with an empty
                     // User, and swapping MainPage drops this page and its navigation stack.
@@ -149,7 +149,7 @@ namespace PelvoVio.Views.Profile
                 }
                 else
                 {
-                    MyProfile mpPage = new MyProfile();
+                    new MyProfile();
                 }
             });
         }
