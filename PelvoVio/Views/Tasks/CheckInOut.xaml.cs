@@ -139,21 +139,21 @@ namespace PelvoVio.Views.Tasks
         {
             if (IsLoading) return;
 
-            var status = await CrossPermissions.Current.CheckPermissionStatusAsync<StoragePermission>();
-            if (status != PermissionStatus.Granted)
+            var storageStatus = await CrossPermissions.Current.CheckPermissionStatusAsync<StoragePermission>();
+            if (storageStatus != PermissionStatus.Granted)
             {
                 if (await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Storage))
                 {
                     await DisplayAlert("Info", "Need permission for camera and storage", "OK");
                 }
-                status = await CrossPermissions.Current.RequestPermissionAsync<StoragePermission>();
+                storageStatus = await CrossPermissions.Current.RequestPermissionAsync<StoragePermission>();
             }
             var cameraStatus = await CrossPermissions.Current.CheckPermissionStatusAsync<CameraPermission>();
             if (cameraStatus != PermissionStatus.Granted)
             {
                 cameraStatus = await CrossPermissions.Current.RequestPermissionAsync<CameraPermission>();
             }
-            if (status != PermissionStatus.Granted || cameraStatus != PermissionStatus.Granted)
+            if (storageStatus != PermissionStatus.Granted || cameraStatus != PermissionStatus.Granted)
             {
                 await DisplayAlert("Info", "Need permission for camera and storage", "OK");
                 return;
@@ -181,14 +181,14 @@ namespace PelvoVio.Views.Tasks
             // only while fewer than intImgQty photos are stored.
             btnImage.IsEnabled = false;
 
-            var status2 = await CrossPermissions.Current.CheckPermissionStatusAsync<LocationWhenInUsePermission>();
-            if (status2 != PermissionStatus.Granted)
+            var locationStatus = await CrossPermissions.Current.CheckPermissionStatusAsync<LocationWhenInUsePermission>();
+            if (locationStatus != PermissionStatus.Granted)
             {
                 if (await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.LocationWhenInUse))
                 {
                     await DisplayAlert("Info", "Need permission for location", "OK");
                 }
-                status2 = await CrossPermissions.Current.RequestPermissionAsync<LocationWhenInUsePermission>();
+                locationStatus = await CrossPermissions.Current.RequestPermissionAsync<LocationWhenInUsePermission>();
             }
 
             if (!IsLoading)
@@ -240,10 +240,10 @@ namespace PelvoVio.Views.Tasks
                             // A value with fewer than four decimal digits is kept whole.
                             var poslong = Convert.ToString(position.Longitude, CultureInfo.InvariantCulture);
                             var poslat = Convert.ToString(position.Latitude, CultureInfo.InvariantCulture);
-                            int longlength = poslong.IndexOf(".");
-                            int latlength = poslat.IndexOf(".");
-                            var strlongFin = poslong.Substring(0, Math.Min(poslong.Length, longlength + 5));
-                            var strlatFin = poslat.Substring(0, Math.Min(poslat.Length, latlength + 5));
+                            int indexLongitude = poslong.IndexOf(".");
+                            int indexLatitude = poslat.IndexOf(".");
+                            var strlongFin = poslong.Substring(0, Math.Min(poslong.Length, indexLongitude + 5));
+                            var strlatFin = poslat.Substring(0, Math.Min(poslat.Length, indexLatitude + 5));
                             strCoordinates = string.Format("Long: {0}, Lat: {1}", strlongFin, strlatFin);
                         }
 
@@ -286,12 +286,12 @@ namespace PelvoVio.Views.Tasks
 
                     // The same log is written on success and failure. The error text is null on
                     // success, and the hidden device labels supply the device details.
-                    App.DataManager.Log("Check In/Out", "btnImage_Clicked", null, status2.ToString(), status.ToString(), cameraStatus.ToString(),
+                    App.DataManager.Log("Check In/Out", "btnImage_Clicked", null, locationStatus.ToString(), storageStatus.ToString(), cameraStatus.ToString(),
                         lblMfg.Text, lblMdl.Text, lblPlt.Text, lblVer.Text, App.currUser.UserUID);
                 }
                 catch (Exception ex)
                 {
-                    App.DataManager.Log("Check In/Out", "btnImage_Clicked", ex.ToString(), status2.ToString(), status.ToString(), cameraStatus.ToString(),
+                    App.DataManager.Log("Check In/Out", "btnImage_Clicked", ex.ToString(), locationStatus.ToString(), storageStatus.ToString(), cameraStatus.ToString(),
                         lblMfg.Text, lblMdl.Text, lblPlt.Text, lblVer.Text, App.currUser.UserUID);
                     await DisplayAlert("Error", "Please turn on Location Information and make sure you are having stable internet connection.", "OK");
                     // imageCount is left unchanged on failure, so the capture button is re-enabled
@@ -594,7 +594,7 @@ namespace PelvoVio.Views.Tasks
 
             using (var r = resp.Content)
             {
-                strFilename = r.ReadAsStringAsync().Result.ToString();
+                strFilename = r.ReadAsStringAsync().Result;
             }
 
             return code;
